@@ -1,0 +1,11 @@
+namespace SolriVex.Admin.Web.Models
+{
+    public class AddFolderPermissionRequest
+    {
+        public string AppName { get; set; }
+
+        public string AppPoolName { get; set; }
+
+        public string Folder { get; set; }
+    }
+}
