@@ -49,9 +49,9 @@ namespace SolriVex.Admin.Stubs.AdminService
                 return unknown == null ? null : Error(404, string.Format("No application named '{0}'.", unknown));
             }
 
+            string expected = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(username + ":" + password));
             web.Use(async (context, next) =>
             {
-                string expected = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(username + ":" + password));
                 if (username != null && context.Request.Headers.Authorization != expected)
                 {
                     context.Response.StatusCode = 401;
