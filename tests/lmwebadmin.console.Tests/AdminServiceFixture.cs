@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -27,19 +28,24 @@ namespace SolriVex.Admin.ConsoleApp.Tests
 
         public static (int ExitCode, string Output) RunLmWebAdmin(params string[] args)
         {
-            var startInfo = new ProcessStartInfo("dotnet") { WorkingDirectory = AppContext.BaseDirectory, RedirectStandardOutput = true };
-            startInfo.ArgumentList.Add("lmwebadmin.dll");
-            foreach (string arg in args)
-            {
-                startInfo.ArgumentList.Add(arg);
-            }
-
-            using (Process process = Process.Start(startInfo))
+            using (Process process = StartDotnet("lmwebadmin.dll", args))
             {
                 string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
                 return (process.ExitCode, output);
             }
+        }
+
+        private static Process StartDotnet(string assembly, IEnumerable<string> args)
+        {
+            var startInfo = new ProcessStartInfo("dotnet") { WorkingDirectory = AppContext.BaseDirectory, RedirectStandardOutput = true };
+            startInfo.ArgumentList.Add(assembly);
+            foreach (string arg in args)
+            {
+                startInfo.ArgumentList.Add(arg);
+            }
+
+            return Process.Start(startInfo);
         }
 
         private string Start(params string[] args)
@@ -50,16 +56,7 @@ namespace SolriVex.Admin.ConsoleApp.Tests
             listener.Stop();
 
             string url = "http://127.0.0.1:" + port;
-            var startInfo = new ProcessStartInfo("dotnet") { WorkingDirectory = AppContext.BaseDirectory, RedirectStandardOutput = true };
-            startInfo.ArgumentList.Add("AdminService.dll");
-            startInfo.ArgumentList.Add("--urls");
-            startInfo.ArgumentList.Add(url);
-            foreach (string arg in args)
-            {
-                startInfo.ArgumentList.Add(arg);
-            }
-
-            Process service = Process.Start(startInfo);
+            Process service = StartDotnet("AdminService.dll", new[] { "--urls", url }.Concat(args));
             service.BeginOutputReadLine();
             _services.Add(service);
 
