@@ -449,6 +449,10 @@ namespace SolriVex.Admin.ConsoleApp
                         Console.WriteLine("Added permission for AppPool '{0}' to folder '{1}'", app.AppPoolName,
                             args["-folder"]);
                     }
+                    else
+                    {
+                        permResponse.EnsureSuccessStatusOrReportDetails();
+                    }
                 }
                 catch (AggregateException wex)
                 {

@@ -166,6 +166,14 @@ namespace SolriVex.Admin.ConsoleApp.Tests
 
             Assert.Equal(0, result.ExitCode);
             Assert.Contains(string.Format("Added permission for AppPool 'FolderApp' to folder '{0}'", folder), result.Output);
+
+            result = Application("-action", "addfolderpermission", "-name", "FolderApp", "-folder", Path.Combine(folder, "missing-folder"));
+            Assert.Equal(1, result.ExitCode);
+            Assert.Contains("HTTP error response: BadRequest", result.Output);
+
+            result = Application("-action", "addfolderpermission", "-name", "NoSuchApp", "-folder", folder);
+            Assert.Equal(1, result.ExitCode);
+            Assert.Contains("HTTP error response: NotFound", result.Output);
         }
 
         [Fact]
